@@ -72,6 +72,9 @@ public class GameResourcesManagerTests
     public void TemplatesAreBoughtByIndexByCodeOrForDiamonds()
     {
         GameResourcesManager manager = Place();
+        List<int> bought = new List<int>();
+        manager.OnBuyPlayerTemplate += index => bought.Add(index);
+        manager.SetCurrentPlayerTemplate(5);
 
         Assert.True(manager.BuyPlayerTemplate(1));
         Assert.True(manager.BuyPlayerTemplate("code2"));
@@ -81,6 +84,7 @@ public class GameResourcesManagerTests
         Assert.True(manager.BuyPlayerTemplateForDiamond(4, 30));
 
         Assert.Equal(0, manager.Diamond);
+        Assert.Equal(new[] { 1, 2, 4 }, bought);
         Assert.Equal(new[] { 0, 1, 2, 4 }, manager.GetOpenPlayerTemplates());
         manager.SetCurrentPlayerTemplate(4);
         Assert.Same(manager.GetPlayerTemplateByIndex(4), manager.CurrentPlayerTemplate);

@@ -279,7 +279,7 @@ namespace net.priririx.llama {
         {
             playerTemplates[id].IsBuy = true;
             if (null != OnBuyPlayerTemplate) {
-                OnBuyPlayerTemplate(currentPlayerTemplateIndex);
+                OnBuyPlayerTemplate(id);
             }
 
             string eventName = "buyCh";
@@ -302,7 +302,7 @@ namespace net.priririx.llama {
                 if( string.Equals(codeId,playerTemplates[i].CodeId)){
                     playerTemplates[i].IsBuy = true;
                     if( null != OnBuyPlayerTemplate ) {
-                        OnBuyPlayerTemplate( currentPlayerTemplateIndex );
+                        OnBuyPlayerTemplate( i );
                     }
 
                     string eventName = "buyCh";
@@ -325,7 +325,7 @@ namespace net.priririx.llama {
             // enough and leaves zero.
             if (diamond >= diamondCost) {
                 playerTemplates[id].IsBuy = true;
-                diamond -= diamondCost;
+                Diamond -= diamondCost;
                 if (null != OnBuyPlayerTemplate)
                 {
                     OnBuyPlayerTemplate(id);
