@@ -104,7 +104,7 @@ namespace net.priririx.llama.GUI
         /// </summary>
         private void vkController_OnJoinGroupComplete(long groupId) 
         {
-            if (groupId == 104124284) 
+            if (groupId == VkController.OUR_GAME_GROUP) 
             {
                 // Listeners are cleared before adding so the join popup action is replaced, not
                 // run alongside the open action.
@@ -112,7 +112,7 @@ namespace net.priririx.llama.GUI
                 groupVkOurGameButton.onClick.AddListener(VkController.Instance.OnOpenColorlineGroupVkClick);
                 groupOurVkGameButtonLabel.text = LanguageManager.Instance.GetText("SettingsScreen", "Move");
             }
-            else if (groupId == 78616012)
+            else if (groupId == VkController.VK_GAME_GROUP)
             {
                 groupVkGameButton.onClick.RemoveAllListeners();
                 groupVkGameButton.onClick.AddListener(VkController.Instance.OnOpenVkGameClick);
@@ -158,7 +158,7 @@ namespace net.priririx.llama.GUI
                         {
                             // The popup only closes here; button and label switch to "Move" later,
                             // when OnJoinGroupComplete reports this id.
-                            VkController.Instance.JoinVkGroup(104124284, 104124284L);
+                            VkController.Instance.JoinVkGroup(VkController.OUR_GAME_GROUP, VkController.OUR_GAME_GROUP);
                             popupWindow.gameObject.SetActive(false);
                         });
 
@@ -189,7 +189,7 @@ namespace net.priririx.llama.GUI
                         popupWindow.YesButton.onClick.RemoveAllListeners();
                         popupWindow.YesButton.onClick.AddListener(() => 
                         {
-                            VkController.Instance.JoinVkGroup(78616012, 78616012L);
+                            VkController.Instance.JoinVkGroup(VkController.VK_GAME_GROUP, VkController.VK_GAME_GROUP);
                             popupWindow.gameObject.SetActive(false);
                         });
 
