@@ -282,13 +282,11 @@ namespace net.priririx.llama {
                 OnBuyPlayerTemplate(id);
             }
 
-            string eventName = "buyCh";
-
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters.Add("name", playerTemplates[id].Name);
 
             // Reports the purchase as the custom event "buyCh", carrying the template's Name.
-            Analytics.CustomEvent( eventName, parameters );
+            Analytics.CustomEvent( "buyCh", parameters );
 
             return true;
         }
@@ -305,12 +303,10 @@ namespace net.priririx.llama {
                         OnBuyPlayerTemplate( i );
                     }
 
-                    string eventName = "buyCh";
-
                     Dictionary<string, object> parameters = new Dictionary<string, object>();
                     parameters.Add( "name", playerTemplates[i].Name );
 
-                    Analytics.CustomEvent( eventName, parameters );
+                    Analytics.CustomEvent( "buyCh", parameters );
 
                     return true;
                 }
@@ -395,12 +391,12 @@ namespace net.priririx.llama {
             //--Реклама---
             int noAdsValue = PlayerPrefs.GetInt(NO_ADS, 0);
             // Only a stored 1 counts as purchased. Any other value reads as false.
-            IsNoAds = (noAdsValue == 1 ? true : false);
+            IsNoAds = noAdsValue == 1;
 
 
             //---Звуки
-            IsSoundEnable = (PlayerPrefs.GetInt(SOUND_ON, 1) == 1 ? true : false);
-            IsMusicEnable = (PlayerPrefs.GetInt(MUSIC_ON, 1) == 1 ? true : false);
+            IsSoundEnable = PlayerPrefs.GetInt(SOUND_ON, 1) == 1;
+            IsMusicEnable = PlayerPrefs.GetInt(MUSIC_ON, 1) == 1;
 
             //---Костюм на который одел игрок
             currentPlayerTemplateIndex = PlayerPrefs.GetInt(ID_CURR_TEMPLATE, 0);
@@ -409,13 +405,13 @@ namespace net.priririx.llama {
 
             List<int> openList = new List<int>();
 
-            string[] playerStrings = strPlayerIds.ToString().Split( ',' );
+            string[] playerStrings = strPlayerIds.Split( ',' );
 
             for( int i = 0; i < playerStrings.Length; i++ ) {
                 // Empty pieces, as from an empty stored string, are skipped. A non-numeric piece
                 // makes Convert.ToInt32 throw.
                 if( !playerStrings[i].Equals( string.Empty ) ) {
-                    openList.Add( Convert.ToInt32( playerStrings[i].ToString() ) );
+                    openList.Add( Convert.ToInt32( playerStrings[i] ) );
                 }
             }
 
@@ -493,8 +489,8 @@ namespace net.priririx.llama {
             // second takes the one to return to, which ChangeGameProcess pushes again. With [Menu,
             // Shop], Shop is dropped and Menu is re-entered as the sole entry.
             if(processStack.Count > 1){
+                processStack.Pop();
                 GameProcess process = processStack.Pop();
-                process = processStack.Pop();
                 ChangeGameProcess(process);
             }
         }
