@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// This class declares no fields, properties or methods of its own.
-/// </summary>
 public class GeneralSharingiOSBridge
 {
 }
